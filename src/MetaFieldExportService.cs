@@ -55,7 +55,7 @@ namespace GALREVAN.Metadata.ExportBusiness
                 handler = new ExcelFileHandler(pathVirtualFile, FileMode.Open);
                 handler.DefaultConfigureExcel();
                 MetaFieldHelper.BuildWorksheet(handler, metaClass.MetaFields);
-                handler.SaveFileStream();
+                handler.SaveFileStream(filePath);
             }
             catch (Exception ex)
             {
@@ -83,7 +83,7 @@ namespace GALREVAN.Metadata.ExportBusiness
 
                 MetaFieldValidateHelper.ValidateMetaFields(handler);
 
-                handler.SaveFileStream();
+                handler.SaveFileStream(filePath);
 
                 return Task.CompletedTask;
             }

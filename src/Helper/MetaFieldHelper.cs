@@ -87,7 +87,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
 
             if (!MetaFieldValidateHelper.IsHeaderFormat(worksheet.Range, ValidateInfo.HeaderOriginal))
             {
-                model.IsInvalid = false;
+                model.IsInvalid = true;
                 return model;
             }
 
@@ -111,7 +111,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
 
                 if (MetaFieldValidateHelper.IsFieldsEmpty(metaField, i + 2))
                 {
-                    model.IsInvalid = false;
+                    model.IsInvalid = true;
                     return model;
                 }
 
@@ -120,7 +120,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
 
             if (MetaFieldValidateHelper.IsDuplicateFieldName(metaFields))
             {
-                model.IsInvalid = false;
+                model.IsInvalid = true;
                 return model;
             }
             model.MetaFields = metaFields;

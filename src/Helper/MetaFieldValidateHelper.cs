@@ -21,7 +21,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
         {
             for (int i = 0; i < Enumerable.Count(metaFields); i++)
             {
-                if (Enumerable.Count(metaFields, x => x.FieldName == "") > 0)
+                if (Enumerable.Count(metaFields, x => x.FieldName == Enumerable.ElementAt(metaFields, i).FieldName) > 1)
                 {
                     if (!Enumerable.ElementAt(metaFields, i).ParentId.HasValue)
                     {
@@ -71,7 +71,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
         {
             for (int i = 0; i < Enumerable.Count(metaFields); i++)
             {
-                if (Enumerable.Count(metaFields, x => x.FieldName == "") > 0)
+                if (Enumerable.Count(metaFields, x => x.FieldName == Enumerable.ElementAt(metaFields, i).FieldName) > 1)
                 {
                     if (!Enumerable.ElementAt(metaFields, i).ParentId.HasValue)
                     {
