@@ -133,7 +133,7 @@ namespace Syncfusion.XlsIO
             public string Text
             {
                 get => _range.FirstCell().GetFormattedString();
-                set => _range.FirstCell().Value = value ?? string.Empty;
+                set => _range.FirstCell().Value = value;
             }
 
             public IComment Comment => _range.FirstCell().HasComment ? new Comment(_range.FirstCell()) : null;
