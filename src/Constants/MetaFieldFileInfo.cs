@@ -11,11 +11,11 @@ namespace GALREVAN.Metadata.ExportBusiness.Constants
     {
         public const string ImportFolderName = "Import";
 
-        public static string ImportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"{ImportFolderName}");
+        public static string ImportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ImportFolderName);
 
         public const string ExportFolderName = "Export";
 
-        public static string ExportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"{ExportFolderName}");
+        public static string ExportFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ExportFolderName);
 
         public const string TemplateFileName = "MetaFieldTemplateFile";
 

@@ -117,8 +117,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
 
         public static string GetTemplateFilePath()
         {
-            var templateFilePath = Path.Combine(MetaFieldFileInfo.ExportFolderPath, $"{MetaFieldFileInfo.TemplateFileName}{MetaFieldFileInfo.ExtensionName}");
-            return templateFilePath;
+            return Path.Combine(MetaFieldFileInfo.ExportFolderPath, $"{MetaFieldFileInfo.TemplateFileName}{MetaFieldFileInfo.ExtensionName}");
         }
 
         /// <summary>
@@ -129,7 +128,7 @@ namespace GALREVAN.Metadata.ExportBusiness.Helper
         {
             var templateFilePath = Path.Combine(MetaFieldFileInfo.ExportFolderPath, $"{MetaFieldFileInfo.TemplateFileName}{MetaFieldFileInfo.ExtensionName}");
 
-            var virtualFilePath = Path.Combine(rootPath, $"VirtualFile{fileName}");
+            var virtualFilePath = Path.Combine(rootPath, $"{MetaFieldFileInfo.VirtualFileName}{fileName}");
 
             File.Copy(templateFilePath, virtualFilePath, true);
 
