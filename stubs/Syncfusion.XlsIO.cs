@@ -66,13 +66,6 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>
-    /// The helpers import it with using static and call none of its members.
-    /// </summary>
-    public enum XlsIOColor
-    {
-    }
-
-    /// <summary>
     /// An xlsx workbook read from a stream.
     /// </summary>
     public sealed class Workbook : IDisposable

@@ -7,7 +7,6 @@ using GALREVAN.Metadata.Models;
 using Syncfusion.XlsIO;
 using System;
 using System.Collections.Generic;
-using static Syncfusion.XlsIO.XlsIOColor;
 
 namespace GALREVAN.Metadata.ExportBusiness.Helper
 {

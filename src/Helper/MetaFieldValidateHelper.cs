@@ -4,7 +4,6 @@ using GALREVAN.Metadata.ExportBusiness.Constants;
 using Syncfusion.XlsIO;
 using System;
 using System.Collections.Generic;
-using static Syncfusion.XlsIO.XlsIOColor;
 
 using Enumerable = System.Linq.Enumerable;
 using GALREVAN.Framework.BackgroundProcesses.ImportExport;
